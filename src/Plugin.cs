@@ -52,7 +52,7 @@ namespace WiresWeaponMaster
             WeaponVisuals.Cleanup();
             if (_harmony != null)
             {
-                _harmony.UnpatchSelf();
+                _harmony.UnpatchAll(Guid);
             }
 
             Instance = null;
