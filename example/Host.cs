@@ -58,12 +58,11 @@ namespace WiresWeaponMaster.Example
             string command = words.Length > 0 ? words[0] : "";
             string argument = words.Length > 1 ? words[1].Trim() : "";
             ItemDrop.ItemData item;
-            if ((command == "equip" || command == "drop") && !Items.TryGetValue(argument, out item))
+            if (!Items.TryGetValue(argument, out item) && (command == "equip" || command == "drop"))
             {
                 return "unknown item: " + argument;
             }
 
-            Items.TryGetValue(argument, out item);
             switch (command)
             {
                 case "equip":
