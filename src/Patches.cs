@@ -37,7 +37,7 @@ namespace WiresWeaponMaster
                 }
 
                 MultiplayerSync.ClearLocal();
-                HoldRController.ResetTracking();
+                HideHoldController.ResetTracking();
                 WeaponVisuals.Cleanup();
             }
         }
@@ -52,13 +52,13 @@ namespace WiresWeaponMaster
             [HarmonyPrefix]
             private static void Prefix(Player __instance)
             {
-                HoldRController.BeforePlayerUpdate(__instance);
+                HideHoldController.BeforePlayerUpdate(__instance);
             }
 
             [HarmonyPostfix]
             private static void Postfix(Player __instance)
             {
-                HoldRController.AfterPlayerUpdate(__instance);
+                HideHoldController.AfterPlayerUpdate(__instance);
             }
         }
 

@@ -9,7 +9,7 @@ namespace WiresWeaponMaster
     /// Tracks one press of the hide control across a Player.Update: vanilla toggles on press, and a
     /// hold of HoldSeconds also clears the remembered back items.
     /// </summary>
-    internal static class HoldRController
+    internal static class HideHoldController
     {
         private const float HoldSeconds = 0.6f;
         private static readonly MethodInfo ShowHandItemsMethod = AccessTools.Method(typeof(Humanoid), "ShowHandItems", new System.Type[] { typeof(bool), typeof(bool) });
