@@ -64,13 +64,3 @@ namespace BepInEx.Logging
         }
     }
 }
-
-namespace BepInEx.Configuration
-{
-    /// <summary>
-    /// The plug-in imports this namespace but reads no setting, so its one type stays bare.
-    /// </summary>
-    public sealed class ConfigFile
-    {
-    }
-}
